@@ -1,0 +1,10 @@
+using Mirror;
+
+public class MyNetworkManager : NetworkManager
+{
+    public override void OnServerDisconnect(NetworkConnectionToClient conn)
+    {
+        SpielManager.Instance.ClientDisconnect();
+        base.OnServerDisconnect(conn);
+    }
+}

@@ -1,0 +1,55 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+public class TeamItemScript : MonoBehaviour
+{
+    [HideInInspector]
+    public int teamIndex;
+    [HideInInspector]
+    public int myIndex;
+
+    public Image[] backgrounds;
+    public TMP_Text[] nameTexts;
+    public TMP_InputField[] msgInputs;
+    public TMP_Text[] msgs;
+
+    public TMP_Text punkte;
+    public TMP_InputField hostPunkteInput;
+    public GameObject schaetzBtns;
+    public TMP_Text schaetzAntwort;
+
+    public GameObject[] joker;
+    public TMP_Text[] jokerAnz;
+    public TMP_InputField[] hostJokerAnz;
+
+    public void InputChanged()
+    {
+        SpielManager.Instance.PunkteChanged(teamIndex, int.Parse(hostPunkteInput.text));
+    }
+
+    public void LockBuzzer(int _player)
+    {
+        SpielManager.Instance.LockBuzzer(teamIndex + _player);
+    }
+
+    public void GivePoints()
+    {
+        SpielManager.Instance.GivePoints(teamIndex);
+    }
+
+    public void JokerInputChanged(int _index)
+    {
+        SpielManager.Instance.ChangeJoker(teamIndex, _index, int.Parse(hostJokerAnz[_index].text));
+    }
+
+    public void MessageInputChanged()
+    {
+        SpielManager.Instance.ChangeMsgInput(msgInputs[myIndex].text);
+    }
+
+    public void ShowAnswer()
+    {
+        SpielManager.Instance.RevealPlayerAnswer(teamIndex);
+    }
+}
