@@ -290,7 +290,11 @@ public class SpielManager : NetworkBehaviour, IManager
 	{
 		loadingScreenPanel.SetActive(true);
 		Board loadedBoard = BoardSaver.LoadBoard(_path);
-		if (loadedBoard == null) return;
+		if (loadedBoard == null)
+		{
+			loadingScreenPanel.SetActive(false);
+			return;
+		}
 		List<Question> loadedQuestions = new List<Question>();
 		List<Duel> loadedDuels = new List<Duel>();
 
@@ -303,6 +307,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		}
 
 		string[] pathes = Directory.GetFiles(_path + "/Duels");
+		Array.Sort(pathes);
 		for (int i = 0; i < pathes.Length; i++)
 		{
 			loadedDuels.Add(BoardSaver.LoadDuelFromPath(pathes[i]));
@@ -625,6 +630,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		}
 
 		string[] pathes = Directory.GetFiles(Application.persistentDataPath + "/Boards/" + _currBoardName + "/Duels");
+		Array.Sort(pathes);
 
 		for (int i = 0; i < pathes.Length; i++)
 		{
@@ -1059,6 +1065,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		}
 
 		string[] pathes = Directory.GetFiles(Application.persistentDataPath + "/Boards/" + currBoardName + "/Duels");
+		Array.Sort(pathes);
 
 		for (int i = 0; i < pathes.Length; i++)
 		{
@@ -1400,6 +1407,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		}
 
 		string[] pathes = Directory.GetFiles(Application.persistentDataPath + "/Boards/" + _boardName + "/Duels");
+		Array.Sort(pathes);
 
 		for (int i = 0; i < pathes.Length; i++)
 		{

@@ -212,8 +212,10 @@ public class CreateScript : MonoBehaviour, IManager {
     loadingScreen.SetActive(true);
 
     Board board = BoardSaver.LoadBoard(_path);
-    if (board == null)
+    if (board == null) {
+      loadingScreen.SetActive(false);
       return;
+    }
 
     List<Question> questions = new List<Question>();
     List<Duel> duels = new List<Duel>();
@@ -225,6 +227,7 @@ public class CreateScript : MonoBehaviour, IManager {
     }
 
     string[] paths = Directory.GetFiles($"{_path}/Duels");
+    System.Array.Sort(paths);
     for (int i = 0; i < paths.Length; i++) {
       duels.Add(BoardSaver.LoadDuelFromPath(paths[i]));
       duels[i].index = i;
@@ -600,8 +603,10 @@ public class CreateScript : MonoBehaviour, IManager {
     loadingScreen.SetActive(true);
 
     Question question = BoardSaver.LoadQuestionFromPath(_path);
-    if (question == null)
+    if (question == null) {
+      loadingScreen.SetActive(false);
       return;
+    }
 
     question.categorie = currCollum;
     question.index = currRow;
@@ -885,6 +890,7 @@ public class CreateScript : MonoBehaviour, IManager {
     duelCollumDropdown.AddOptions(options);
 
     string[] paths = Directory.GetFiles($"{Application.persistentDataPath}/Boards/{board.boardName}/Duels");
+    System.Array.Sort(paths);
     for (int i = 0; i < paths.Length; i++) {
       DuelItemScript duelItem = Instantiate(duelPrefab, duelHolder).GetComponent<DuelItemScript>();
       Duel duel = BoardSaver.LoadDuelFromPath(paths[i]);
@@ -950,8 +956,10 @@ public class CreateScript : MonoBehaviour, IManager {
     loadingScreen.SetActive(true);
 
     Duel duel = BoardSaver.LoadDuelFromPath(_path);
-    if (duel == null)
+    if (duel == null) {
+      loadingScreen.SetActive(false);
       return;
+    }
 
     DuelItemScript duelItem = Instantiate(duelPrefab, duelHolder).GetComponent<DuelItemScript>();
     duel.index = duelHolder.childCount - 2;
@@ -1003,6 +1011,7 @@ public class CreateScript : MonoBehaviour, IManager {
 
   public void DeleteDuelYes() {
     string[] paths = Directory.GetFiles($"{Application.persistentDataPath}/Boards/{board.boardName}/Duels");
+    System.Array.Sort(paths);
     File.Delete(paths[deleteDuel]);
     Destroy(duelHolder.GetChild(deleteDuel + 1).gameObject);
 

@@ -195,6 +195,7 @@ public class MainMenue : MonoBehaviour, IManager
 
         //Duels holen
         string[] paths = Directory.GetFiles(_path + "/Duels");
+        System.Array.Sort(paths);
         for (int i = 0; i < paths.Length; i++)
         {
             loadedDuels.Add(BoardSaver.LoadDuelFromPath(paths[i]));

@@ -30,7 +30,7 @@ public class TeamItemScript : MonoBehaviour
 
     public void LockBuzzer(int _player)
     {
-        SpielManager.Instance.LockBuzzer(teamIndex + _player);
+        SpielManager.Instance.LockBuzzer(teamIndex * 2 + _player);
     }
 
     public void GivePoints()
