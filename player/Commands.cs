@@ -37,9 +37,9 @@ static class Commands
                     Mouse.current.position.value = new Vector2(Number(words[1]), Number(words[2]));
                     return 0;
             }
-            int eq = line.IndexOf(" = ");
-            if (eq > 0)
-                Set(Resolve(line.Substring(0, eq)), line.Substring(eq + 3));
+            Match set = Regex.Match(line, @"^(\S+) =(?: (.*))?$");
+            if (set.Success)
+                Set(Resolve(set.Groups[1].Value), set.Groups[2].Value);
             else
                 Call(words[0], line.Substring(words[0].Length).Trim());
         }

@@ -50,7 +50,7 @@ sealed class Instance : IDisposable
             int mark = Output.Length;
             process.StandardInput.WriteLine(line);
             if (!line.StartsWith("#") && line.Length > 0 && !line.StartsWith("/"))
-                Until(() => Output.IndexOf("> " + line, mark) >= 0, "> " + line);
+                Until(() => Output.IndexOf("> " + line.Trim(), mark) >= 0, "> " + line);
         }
         return this;
     }
