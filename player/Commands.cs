@@ -206,7 +206,7 @@ static class Commands
                 case TMP_Dropdown d: s += $" dropdown {d.value}" + (d.value < d.options.Count ? $" ({d.options[d.value].text})" : ""); break;
                 case Toggle t: s += t.isOn ? " on" : " off"; break;
                 case Slider sl: s += $" slider {sl.value:0.##}/{sl.maxValue:0.##}"; break;
-                case RawImage r: s += r.texture is Texture tex && tex.width > 1 ? $" image {tex.width}x{tex.height}" : ""; break;
+                case RawImage r: s += r.texture is Texture tex && tex.width > 1 ? $" image {tex.width}x{tex.height} shown {r.rectTransform.sizeDelta.x:0}x{r.rectTransform.sizeDelta.y:0}" : ""; break;
                 case Graphic g: s += " " + Name(g.color); break;
                 case MonoBehaviour m: s += $" [{m.GetType().Name}]"; break;
             }
