@@ -197,7 +197,8 @@ static class Commands
 
     static string Describe(GameObject go)
     {
-        string s = "";
+        Vector3 at = go.transform.localPosition;
+        string s = at.x != 0 || at.y != 0 ? $" at {at}" : "";
         foreach (Component c in go.components)
             switch (c)
             {

@@ -3,7 +3,7 @@ using Xunit;
 
 public class BoardSaverTests
 {
-    static BoardSaverTests() => Environment.SetEnvironmentVariable("GAME_DATA_PATH", Instance.NewFolder());
+    static BoardSaverTests() => _ = TestBoards.Boards;
 
     static Board NewBoard(string name) => new Board
     {
