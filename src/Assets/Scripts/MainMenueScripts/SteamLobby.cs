@@ -115,6 +115,12 @@ public class SteamLobby : MonoBehaviour
             lobbyIDs.Add(lobbyID);
             SteamMatchmaking.RequestLobbyData(lobbyID);
         }
+
+        //Keine Lobbies: Meldung statt "Loading..."
+        if (result.m_nLobbiesMatching == 0)
+        {
+            GameObject.FindGameObjectWithTag("Manager").GetComponent<MainMenue>().DisplayLobbies(lobbyIDs, new LobbyDataUpdate_t());
+        }
     }
 
     private void OnGetLobbyData(LobbyDataUpdate_t result)
