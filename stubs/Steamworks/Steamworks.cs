@@ -14,17 +14,17 @@ namespace Steamworks
         public override string ToString() => m_SteamID.ToString();
     }
 
-    public enum EResult { k_EResultOK = 1, k_EResultFail = 2 }
-    public enum ELobbyType { k_ELobbyTypePrivate, k_ELobbyTypeFriendsOnly, k_ELobbyTypePublic }
+    public enum EResult { k_EResultOK = 1 }
+    public enum ELobbyType { k_ELobbyTypePublic = 2 }
     public enum EFriendFlags { k_EFriendFlagAll = 0xFFFF }
-    public enum ELobbyDistanceFilter { k_ELobbyDistanceFilterClose, k_ELobbyDistanceFilterDefault }
+    public enum ELobbyDistanceFilter { k_ELobbyDistanceFilterDefault = 1 }
 
     public struct LobbyCreated_t { public EResult m_eResult; public ulong m_ulSteamIDLobby; }
     public struct LobbyEnter_t { public ulong m_ulSteamIDLobby; }
     public struct LobbyMatchList_t { public uint m_nLobbiesMatching; }
-    public struct LobbyDataUpdate_t { public ulong m_ulSteamIDLobby; public ulong m_ulSteamIDMember; public byte m_bSuccess; }
+    public struct LobbyDataUpdate_t { public ulong m_ulSteamIDLobby; }
     // Comes only from Steam's overlay, which the stand-in has not
-    public struct GameLobbyJoinRequested_t { public CSteamID m_steamIDLobby; public CSteamID m_steamIDFriend; }
+    public struct GameLobbyJoinRequested_t { public CSteamID m_steamIDLobby; }
 
     public class Callback<T>
     {
@@ -171,9 +171,8 @@ namespace Steamworks
 
         public static bool RequestLobbyData(CSteamID steamIDLobby)
         {
-            bool open = SteamDir.Open(steamIDLobby.m_SteamID);
-            SteamAPI.Post(new LobbyDataUpdate_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_ulSteamIDMember = steamIDLobby.m_SteamID, m_bSuccess = (byte)(open ? 1 : 0) });
-            return open;
+            SteamAPI.Post(new LobbyDataUpdate_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID });
+            return SteamDir.Open(steamIDLobby.m_SteamID);
         }
 
         public static void JoinLobby(CSteamID steamIDLobby) => SteamAPI.Post(new LobbyEnter_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID });

@@ -50,7 +50,7 @@ namespace UnityEngine
         }
     }
 
-    public enum AudioType { MPEG, WAV }
+    public enum AudioType { MPEG }
 
     public class AudioClip : Object
     {
@@ -97,7 +97,7 @@ namespace UnityEngine.Networking
     // Reads a local file; a missing or unreadable file is a ConnectionError
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
