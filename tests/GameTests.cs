@@ -102,7 +102,7 @@ public class GameTests
         host.ShowUntil("playerHostItemHolder/0.schaetzAntwort \"52,2");
         Assert.Contains("SpielManager.hostMarkerHolder/0 at (100, 50) teamColors[0]", host.Show());
         host.Do("SpielManager.ShowAnswerMarker", "SpielManager.playerHostItemHolder/0.ShowAnswer");
-        screen(cleo, "SpielManager.playerCorrectMarker at (-250, -125)", "SpielManager.playerMarkerHolder/0 at (100, 50) teamColors[0]");
+        ShowAll(cleo, "SpielManager.playerCorrectMarker at (-250, -125)", "SpielManager.playerMarkerHolder/0 at (100, 50) teamColors[0]");
         host.Do("SpielManager.EndQuestion", "SpielManager.CloseQuestion");
 
         // Lineup lines one by one; sounds preset, custom length, stopped; a timer ends the question
@@ -118,7 +118,7 @@ public class GameTests
         bob.Until(() => bob.Output.Split("audioSource stops").Length > 3, "the custom length");
     }
 
-    static void screen(Instance g, params string[] texts)
+    static void ShowAll(Instance g, params string[] texts)
     {
         foreach (string t in texts)
             g.ShowUntil(t);
@@ -140,27 +140,27 @@ public class GameTests
             "SpielManager.playerDuelHolder/1.ChoosePlayer", "SpielManager.duelEinsatzInput = 100", "SpielManager.StartDuel", "SpielManager.SelectStarter true");
         bob.ShowUntil("SpielManager.duelPlayerLinks buzzerPressed");
         host.Do("SpielManager.hostDuelAnswerHolder/0.Reveal");
-        screen(bob, "SpielManager.duelAnswerHolder/0 \"Rot\"", "SpielManager.duelPlayerRechts buzzerPressed");
+        ShowAll(bob, "SpielManager.duelAnswerHolder/0 \"Rot\"", "SpielManager.duelPlayerRechts buzzerPressed");
         host.Do("SpielManager.WrongAnswerDuel");
-        screen(cleo, "SpielManager.playerItemHolder/0.punkte \"600\"", "SpielManager.playerItemHolder/1.punkte \"-100\"");
+        ShowAll(cleo, "SpielManager.playerItemHolder/0.punkte \"600\"", "SpielManager.playerItemHolder/1.punkte \"-100\"");
         // A draw splits the stake
         host.Do("SpielManager.CloseDuel", "SpielManager.DuelClick", "SpielManager.duelHolder/0.ChooseDuel", "SpielManager.playerDuelHolder/0.ChoosePlayer",
             "SpielManager.playerDuelHolder/1.ChoosePlayer", "SpielManager.duelEinsatzInput = 700", "SpielManager.StartDuel", "SpielManager.DrawDuel", "SpielManager.CloseDuel");
-        screen(bob, "SpielManager.playerItemHolder/0.punkte \"950\"", "SpielManager.playerItemHolder/1.punkte \"250\"");
+        ShowAll(bob, "SpielManager.playerItemHolder/0.punkte \"950\"", "SpielManager.playerItemHolder/1.punkte \"250\"");
 
         // A tie names both winners
         host.Do("SpielManager.playerHostItemHolder/1.punkteInput = 950", "SpielManager.playerHostItemHolder/1.InputChanged", "SpielManager.OpenEndBoard", "SpielManager.ShowWinner");
-        screen(cleo, "SpielManager.winnerText \"Bob & Cleo\"", "SpielManager.isWinnerText \"ARE THE WINNERS\"");
+        ShowAll(cleo, "SpielManager.winnerText \"Bob & Cleo\"", "SpielManager.isWinnerText \"ARE THE WINNERS\"");
         host.Do("SpielManager.BackToBoardFromWin", "SpielManager.AnotherBoard", "SpielManager.BoardClick Doppelt");
         // Doppelt doubles every question
         host.Do("SpielManager.hostBoardHolder/1.QuestionClick", "SpielManager.ShowQuestionPanel", "SpielManager.playerHostItemHolder/0.GivePoints", "SpielManager.CloseQuestion");
-        screen(bob, "SpielManager.playerItemHolder/0.punkte \"1150\"", "SpielManager.doubleImage");
+        ShowAll(bob, "SpielManager.playerItemHolder/0.punkte \"1150\"", "SpielManager.doubleImage");
         Assert.DoesNotContain("playerWinPanel", bob.Show());
 
         host.Do("SpielManager.SelectRandomCaller");
         Assert.Matches("SpielManager.selectedCallerTxt \"(Bob|Cleo)\"", host.Show());
         host.Do("SpielManager.CloseBoard");
-        screen(cleo, "SpielManager.lobbyPanel");
+        ShowAll(cleo, "SpielManager.lobbyPanel");
         Assert.DoesNotContain("playerPanel", cleo.Show());
     }
 

@@ -48,7 +48,7 @@ namespace Mirror
 
     public class NetworkConnectionToClient : NetworkConnection
     {
-        public int connectionId;
+        internal int connectionId;
     }
 
     public static class NetworkServer
