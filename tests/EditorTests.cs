@@ -47,6 +47,9 @@ public class EditorTests
         Assert.Contains("CreateScript.boardItemHolder/0.background green", g.ShowUntil("boardItemHolder/0.background"));
         g.Do("CreateScript.boardItemHolder/0.ChooseBoard", "CreateScript.boardHolder/1.QuestionClick");
         Assert.Contains("CreateScript.frageInput input \"Wann fiel die Mauer?\"", g.Show());
+        // A question saved not ready again: the board is no longer finished
+        g.Do("CreateScript.antwortInput = ", "CreateScript.SaveQuestionEdit", "CreateScript.BackToMenue");
+        Assert.Contains("CreateScript.boardItemHolder/0.background red", g.ShowUntil("boardItemHolder/0.background"));
     }
 
     [Fact]
@@ -87,10 +90,13 @@ public class EditorTests
         using (Instance g = NewBoard("Einstellungen", 1, 1))
         {
             data = g.DataPath;
-            g.Do("CreateScript.OpenStandardSettings", "CreateScript.strafeMultiplierInput = 1,5", "CreateScript.doubleForLastInput = 2",
+            // A cancelled new board is not made when another board's settings are saved
+            g.Do("CreateScript.BackToMenue", "wait 0.1", "CreateScript.NewBoard", "CreateScript.nameInput = Abbruch", "CreateScript.CancelBoardCreation",
+                "CreateScript.boardItemHolder/0.ChooseBoard", "CreateScript.OpenStandardSettings", "CreateScript.strafeMultiplierInput = 1,5", "CreateScript.doubleForLastInput = 2",
                 "CreateScript.SaveBoard", "CreateScript.OpenSettings", "CreateScript.settingsScript.musicSlider = 40", "CreateScript.CloseSettings",
                 "CreateScript.BackToMain", "wait 0.1", "MainMenue.OpenSettings");
             Assert.Contains("musicSlider slider 40/100", g.Show());
+            Assert.False(Directory.Exists(data + "/Boards/Abbruch"));
         }
         using Instance again = new Instance(dataPath: data);
         again.Do("MainMenue.OpenCreateScene", "CreateScript.boardItemHolder/0.ChooseBoard", "CreateScript.OpenStandardSettings", "CreateScript.OpenSettings");

@@ -94,21 +94,27 @@ public class MediaTests
     [Fact]
     public void DuelsAreAddedSwitchedEditedAndDeleted()
     {
-        using Instance g = EditorTests.NewBoard("Duelle", 2, 1);
-        g.Do("CreateScript.boardHolder/2.CategorieClick", "CreateScript.categorieNameInput = Zwei", "CreateScript.ChangeCatgorieName",
+        using Instance g = EditorTests.NewBoard("Duelle", 2, 2);
+        g.Do("CreateScript.boardHolder/3.CategorieClick", "CreateScript.categorieNameInput = Zwei", "CreateScript.ChangeCatgorieName",
             "CreateScript.OpenDuelPanel", "CreateScript.duelHolder/0.AddDuel", "CreateScript.duelQuestionInput = Erstes",
             "CreateScript.duelAnswerHolder/0.antwortInput = Mars", "CreateScript.AddDuelAnswer", "CreateScript.duelAnswerHolder/1.antwortInput = Venus",
-            "CreateScript.duelCollumDropdown = 1", "CreateScript.duelHolder/0.AddDuel", "CreateScript.duelQuestionInput = Zweites",
-            "CreateScript.duelHolder/0.AddDuel", "CreateScript.duelQuestionInput = Drittes", "CreateScript.duelHolder/1.OpenDuel");
+            "CreateScript.duelRowDropdown = 1", "CreateScript.duelCollumDropdown = 1");
+        // The row is kept when the column changes
+        Assert.Contains("CreateScript.duelRowDropdown dropdown 1 (300)", g.Show());
+        g.Do("CreateScript.duelHolder/0.AddDuel", "CreateScript.duelQuestionInput = Zweites",
+            "CreateScript.duelHolder/0.AddDuel", "CreateScript.duelQuestionInput = Drittes", "CreateScript.duelHolder/2.DeleteDuel");
+        Assert.Contains("CreateScript.deleteDuelObj", g.Show());
+        // Deleting the duel before the open one keeps the open one and its edits
+        g.Do("CreateScript.DeleteDuelYes");
+        Assert.Contains("CreateScript.duelQuestionInput input \"Drittes\"", g.Show());
+        g.Do("CreateScript.duelHolder/1.OpenDuel");
         string screen = g.Show();
-        Assert.Contains("CreateScript.duelHolder/1.duellName \"Zwei: 200\"", screen);
+        Assert.Contains("CreateScript.duelHolder/1.duellName \"Zwei: 300\"", screen);
         Assert.Contains("CreateScript.duelQuestionInput input \"Erstes\"", screen);
         Assert.Contains("CreateScript.duelAnswerHolder/1.antwortInput input \"Venus\"", screen);
         Assert.Contains("CreateScript.duelCollumDropdown dropdown 1 (Zwei)", screen);
 
-        g.Do("CreateScript.duelHolder/2.DeleteDuel");
-        Assert.Contains("CreateScript.deleteDuelObj", g.Show());
-        g.Do("CreateScript.DeleteDuelYes", "CreateScript.duelAnswerHolder/0.DeleteAntwort", "CreateScript.CloseDuelPanel", "CreateScript.OpenDuelPanel",
+        g.Do("CreateScript.duelAnswerHolder/0.DeleteAntwort", "CreateScript.CloseDuelPanel", "CreateScript.OpenDuelPanel",
             "CreateScript.duelHolder/2.OpenDuel");
         Assert.Contains("CreateScript.duelQuestionInput input \"Drittes\"", g.Show());
         g.Do("CreateScript.duelHolder/1.OpenDuel");
@@ -116,5 +122,9 @@ public class MediaTests
         Assert.Contains("CreateScript.duelAnswerHolder/0.antwortInput input \"Venus\"", screen);
         Assert.DoesNotContain("duelAnswerHolder/1", screen);
         Assert.Equal(2, Directory.GetFiles(g.DataPath + "/Boards/Duelle/Duels").Length);
+        // Another board's duel panel does not show this board's duel
+        g.Do("CreateScript.CloseDuelPanel", "CreateScript.BackToMenue", "wait 0.1", "CreateScript.NewBoard", "CreateScript.nameInput = Leer",
+            "CreateScript.SaveBoard", "CreateScript.OpenDuelPanel");
+        Assert.DoesNotContain("duelQuestionInput", g.Show());
     }
 }

@@ -448,6 +448,7 @@ public class CreateScript : MonoBehaviour, IManager {
   }
 
   public void CancelBoardCreation() {
+    newBoard = false;
     standardSettingsPanel.SetActive(false);
     startPanel.SetActive(true);
   }
@@ -567,6 +568,7 @@ public class CreateScript : MonoBehaviour, IManager {
     if (question.wert <= 0 || (string.IsNullOrEmpty(question.question) && question.image == null && question.audio == null && (question.lineup == null || question.lineup.Length < 1)) || (question.type == 3 && (question.image == null || question.coords == null) || (question.type != 3 && string.IsNullOrEmpty(question.answer)))) {
       question.ready = false;
       board.ready[currCollum * board.rows + currRow] = false;
+      board.finished = false;
       boardButtonScripts[currCollum][currRow].background.color = red;
     } else {
       question.ready = true;
@@ -1015,6 +1017,9 @@ public class CreateScript : MonoBehaviour, IManager {
     File.Delete(paths[deleteDuel]);
     Destroy(duelHolder.GetChild(deleteDuel + 1).gameObject);
 
+    if (currDuel == null || currDuel.index == deleteDuel)
+      ShowNoDuel();
+
     for (int i = deleteDuel+1; i < paths.Length; i++) {
       Duel duel = BoardSaver.LoadDuelFromPath(paths[i]);
       duel.index = i - 1;
@@ -1024,9 +1029,6 @@ public class CreateScript : MonoBehaviour, IManager {
       BoardSaver.SaveDuel(duel);
     }
     File.Delete(paths[paths.Length-1]);
-
-    if (currDuel == null || currDuel.index == deleteDuel)
-      ShowNoDuel();
 
     deleteDuelObj.SetActive(false);
   }
@@ -1043,6 +1045,7 @@ public class CreateScript : MonoBehaviour, IManager {
     duelRowDropdown.AddOptions(options);
 
     currDuel.collum = _collum;
+    duelRowDropdown.value = currDuel.row;
 
     duelHolder.GetChild(currDuel.index + 1).GetComponent<DuelItemScript>().duellName.text = $"{board.categorieNames[_collum]}: {questions[_collum][currDuel.row].wert}";
   }
@@ -1109,6 +1112,7 @@ public class CreateScript : MonoBehaviour, IManager {
   public void CloseDuelPanel() {
     if (currDuel != null)
       SaveDuel();
+    ShowNoDuel();
 
     duelPanel.SetActive(false);
     boardPanel.SetActive(true);
