@@ -98,8 +98,8 @@ public class GameTests
         bob.ShowUntil("SpielManager.questionImage image");
         bob.Do("mouse 0 0", "SpielManager.PressImage", "mouse 100 50", "SpielManager.PressImage");
         Assert.Contains("SpielManager.playerMarkerHolder/0 at (100, 50) teamColors[0]", bob.Show());
-        // (100, 50) on the host's image of 100x100 is pixel (60, 20): 52.2 from (10, 5)
-        host.ShowUntil("playerHostItemHolder/0.schaetzAntwort \"52,2");
+        // (100, 50) on the host's image of 1000x500 is pixel (24, 12): 15.65 from (10, 5)
+        host.ShowUntil("playerHostItemHolder/0.schaetzAntwort \"15,65");
         Assert.Contains("SpielManager.hostMarkerHolder/0 at (100, 50) teamColors[0]", host.Show());
         host.Do("SpielManager.ShowAnswerMarker", "SpielManager.playerHostItemHolder/0.ShowAnswer");
         ShowAll(cleo, "SpielManager.playerCorrectMarker at (-250, -125)", "SpielManager.playerMarkerHolder/0 at (100, 50) teamColors[0]");
@@ -156,6 +156,10 @@ public class GameTests
         host.Do("SpielManager.hostBoardHolder/1.QuestionClick", "SpielManager.ShowQuestionPanel", "SpielManager.playerHostItemHolder/0.GivePoints", "SpielManager.CloseQuestion");
         ShowAll(bob, "SpielManager.playerItemHolder/0.punkte \"1150\"", "SpielManager.doubleImage");
         Assert.DoesNotContain("playerWinPanel", bob.Show());
+        // The duels are the new board's
+        host.Do("SpielManager.DuelClick");
+        Assert.Contains("SpielManager.duelHolder/0.duellName \"Sport: 100\"", host.Show());
+        host.Do("SpielManager.CloseDuel");
 
         host.Do("SpielManager.SelectRandomCaller");
         Assert.Matches("SpielManager.selectedCallerTxt \"(Bob|Cleo)\"", host.Show());
@@ -185,6 +189,15 @@ public class GameTests
         host.ShowUntil("playerHostItemHolder/0.backgrounds[0] buzzerPressed");
         host.Do("SpielManager.Correct");
         bob.ShowUntil("SpielManager.playerItemHolder/0.punkte \"100\"");
+
+        // Cleo drops and comes back to her team's messages and both teams' points
+        host.Do("SpielManager.playerHostItemHolder/1.hostPunkteInput = 300", "SpielManager.playerHostItemHolder/1.InputChanged");
+        cleo.ShowUntil("SpielManager.playerItemHolder/1.punkte \"300\"");
+        cleo.Dispose();
+        using Instance back = new Instance("Cleo", cleo.DataPath, port: port).Do("MyNetworkManager.StartClient");
+        string screen = back.ShowUntil("SpielManager.playerItemHolder/0.msgInputs[1] input \"Paris!\"");
+        Assert.Contains("SpielManager.playerItemHolder/0.punkte \"100\"", screen);
+        Assert.Contains("SpielManager.playerItemHolder/1.punkte \"300\"", screen);
     }
 
     [Fact]

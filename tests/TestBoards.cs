@@ -22,7 +22,7 @@ static class TestBoards
         categorie = collum, index = row, type = type, wert = wert, question = frage, answer = antwort, ready = true, mediaSize = new int[4],
     };
 
-    // "Quiz": normal (image, sounds), estimate, lineup and map questions and one duel; "Doppelt": double points for all
+    // "Quiz": normal (image, sounds), estimate, lineup and map questions and one duel; "Doppelt": double points for all, its duel in Sport
     public static void CopyTo(string dataPath, params string[] names)
     {
         if (!Directory.Exists(Boards + "/Quiz"))
@@ -44,7 +44,7 @@ static class TestBoards
                 lineup.lineup = new[] { "Torwart", "Abwehr" };
                 foreach (Question q in new[] { normal, Q(0, 1, 1, 200, "Wie hoch ist der Everest?", "8848"), lineup, map })
                     BoardSaver.SaveQuestion(q);
-                BoardSaver.SaveDuel(new Duel { index = 0, collum = 0, row = 0, question = "Nenne Farben", phrases = new[] { "Rot", "Blau" } });
+                BoardSaver.SaveDuel(new Duel { index = 0, collum = doubleForLast > 0 ? 1 : 0, row = 0, question = "Nenne Farben", phrases = new[] { "Rot", "Blau" } });
             }
         }
         foreach (string name in names)

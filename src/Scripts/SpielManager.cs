@@ -1185,7 +1185,7 @@ public class SpielManager : NetworkBehaviour, IManager
 					p.nameTexts[1].text = "";
 				}
 
-				p.punkte.text = playerPunkte[i].ToString();
+				p.punkte.text = playerPunkte[i / 2].ToString();
 				i++;
 			}
 		}
@@ -1435,6 +1435,11 @@ public class SpielManager : NetworkBehaviour, IManager
 			for (int i = 0; i < hostBoardHolder.childCount; i++)
 			{
 				Destroy(hostBoardHolder.GetChild(i).gameObject);
+			}
+
+			for (int i = 0; i < duelHolder.childCount; i++)
+			{
+				Destroy(duelHolder.GetChild(i).gameObject);
 			}
 
 			for (int categorie = 0; categorie < numCollum; categorie++)
@@ -2242,8 +2247,8 @@ public class SpielManager : NetworkBehaviour, IManager
 		coordsX[_playerIndex] = _x;
 		coordsY[_playerIndex] = _y;
 
-		int imageX = (int)((_x - questionImage.rectTransform.rect.x) * questionTexture.width / questionImage.rectTransform.rect.width);
-		int imageY = (int)((_y - questionImage.rectTransform.rect.y) * questionTexture.height / questionImage.rectTransform.rect.height);
+		int imageX = (int)((_x - hostQuestionImage.rectTransform.rect.x) * questionTexture.width / hostQuestionImage.rectTransform.rect.width);
+		int imageY = (int)((_y - hostQuestionImage.rectTransform.rect.y) * questionTexture.height / hostQuestionImage.rectTransform.rect.height);
 
 		
 
