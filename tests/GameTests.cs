@@ -222,12 +222,18 @@ public class GameTests
             "SpielManager.hostBoardHolder/1.QuestionClick", "SpielManager.ShowQuestionPanel", "SpielManager.EndQuestion", "SpielManager.CloseQuestion");
         dropped.ShowUntil("SpielManager.playerItemHolder/1.punkte \"300\"");
         dropped.Dispose();
+        // Another connection closes while Cleo is away: a stranger is sent back to the menu
+        using (Instance stranger = new Instance("Eva", port: port).Do("MyNetworkManager.StartClient"))
+            stranger.ShowUntil("MainMenue.versionTXT");
 
         using Instance back = new Instance("Cleo", cleoData, port: port).Do("MyNetworkManager.StartClient");
         string screen = back.ShowUntil("SpielManager.playerItemHolder/1.punkte \"300\"");
         Assert.Contains("SpielManager.playerBoardHolder/1.background questionInactiveColor", screen);
         Assert.Contains("SpielManager.playerItemHolder/1.jokerAnz[0] \"1x\"", screen);
         back.Until(() => !back.Show().Contains("loadingScreenPanel"), "the end of loading");
+        // Closing the board keeps her in the lobby
+        host.Do("SpielManager.CloseBoard", "wait 0.2");
+        Assert.Contains("SpielManager.playerLobbyItemHolder/1.nameText \"Cleo\"", host.Show());
 
         // The host stops: everyone returns to the menu
         host.Do("SpielManager.Leave");

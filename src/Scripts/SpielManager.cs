@@ -949,7 +949,7 @@ public class SpielManager : NetworkBehaviour, IManager
 			{
 				if (started)
 				{
-					disconnectedPlayers.Add(i);
+					if (!disconnectedPlayers.Contains(i)) disconnectedPlayers.Add(i);
 				}
 				else
 				{
