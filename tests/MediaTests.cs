@@ -3,6 +3,8 @@ using Xunit;
 public class MediaTests
 {
     static readonly string Png = Path.Combine(Instance.Data, "map.png"), Mp3 = Path.Combine(Instance.Data, "tone.mp3");
+    // Half a second at 22 050 Hz (MPEG-2)
+    static readonly string LowRateMp3 = Path.Combine(Instance.Data, "tone22.mp3");
 
     static void Reopen(Instance g) => g.Do("CreateScript.SaveQuestionEdit", "CreateScript.BackToMenue", "wait 0.1",
         "CreateScript.boardItemHolder/0.ChooseBoard", "CreateScript.boardHolder/1.QuestionClick");
@@ -31,13 +33,13 @@ public class MediaTests
     public void SoundIsKeptAsWavAndPlaysForItsLength()
     {
         using Instance g = EditorTests.NewBoard("Ton", 1, 1);
-        g.Do("CreateScript.boardHolder/1.QuestionClick", "CreateScript.SelectAudio true", Mp3, "CreateScript.SelectAudio false", Mp3);
+        g.Do("CreateScript.boardHolder/1.QuestionClick", "CreateScript.SelectAudio true", LowRateMp3, "CreateScript.SelectAudio false", Mp3);
         g.ShowUntil("antwortSoundButton");
         g.Do("CreateScript.DeleteSound false");
         Reopen(g);
         Assert.DoesNotContain("antwortSoundButton", g.Show());
         g.Do("CreateScript.PlayAudio true");
-        g.Until(() => g.Output.Contains("plays \"questionSound\" (0,55 s)"), "the sound");
+        g.Until(() => g.Output.Contains("plays \"questionSound\" (0,57 s)"), "the sound");
     }
 
     [Fact]
