@@ -677,7 +677,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		hostBoardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1300 / (float)(numCollum + 0.5),
 			700 / (float)(numRows + 1.5));
 		hostBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(
-			1300 / ((numCollum + 0.5f) * (numCollum - 1) * 2f), 700 / ((numRows + 1.5f) * numRows * 2f));
+			numCollum > 1 ? 1300 / ((numCollum + 0.5f) * (numCollum - 1) * 2f) : 0, 700 / ((numRows + 1.5f) * numRows * 2f));
 
 
 		boardButtonScripts = new List<List<BoardButtonScript>>();
@@ -783,7 +783,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		playerBoardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1500 / (float)(numCollum + 0.5),
 			750 / (float)(numRows + 1.5));
 		playerBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(
-			1500 / ((numCollum + 0.5f) * (numCollum - 1) * 2f), 750 / ((numRows + 1.5f) * numRows * 2f));
+			numCollum > 1 ? 1500 / ((numCollum + 0.5f) * (numCollum - 1) * 2f) : 0, 750 / ((numRows + 1.5f) * numRows * 2f));
 
 
 		boardButtonScripts = new List<List<BoardButtonScript>>();
@@ -1081,7 +1081,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		doubleImage.SetActive(question > board.categorieNames.Length * board.rows - board.doubleForLast);
 
 		playerBoardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1500 / (float)(numCollum + 0.5), 750 / (float)(numRows + 1.5));
-		playerBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(1500 / ((numCollum + 0.5f) * (numCollum - 1) * 2f), 750 / ((numRows + 1.5f) * numRows * 2f));
+		playerBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(numCollum > 1 ? 1500 / ((numCollum + 0.5f) * (numCollum - 1) * 2f) : 0, 750 / ((numRows + 1.5f) * numRows * 2f));
 
 
 		boardButtonScripts = new List<List<BoardButtonScript>>();
@@ -1430,7 +1430,7 @@ public class SpielManager : NetworkBehaviour, IManager
 			hostBoardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1300 / (float)(numCollum + 0.5),
 				700 / (float)(numRows + 1.5));
 			hostBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(
-				1300 / ((numCollum + 0.5f) * (numCollum - 1) * 2f), 700 / ((numRows + 1.5f) * numRows * 2f));
+				numCollum > 1 ? 1300 / ((numCollum + 0.5f) * (numCollum - 1) * 2f) : 0, 700 / ((numRows + 1.5f) * numRows * 2f));
 			
 			for (int i = 0; i < hostBoardHolder.childCount; i++)
 			{
@@ -1470,7 +1470,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		playerBoardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1500 / (float)(numCollum + 0.5),
 			750 / (float)(numRows + 1.5));
 		playerBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(
-			1500 / ((numCollum + 0.5f) * (numCollum - 1) * 2f), 750 / ((numRows + 1.5f) * numRows * 2f));
+			numCollum > 1 ? 1500 / ((numCollum + 0.5f) * (numCollum - 1) * 2f) : 0, 750 / ((numRows + 1.5f) * numRows * 2f));
 		
 		for (int i = 0; i < playerBoardHolder.childCount; i++)
 		{

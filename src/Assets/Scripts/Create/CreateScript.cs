@@ -287,7 +287,7 @@ public class CreateScript : MonoBehaviour, IManager {
     int collums = board.categorieNames.Length;
     int rows = board.rows;
     boardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1650 / (collums + 0.5f), 950 / (rows + 1.5f));
-    boardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(1650 / ((collums + 0.5f) * (collums - 1) * 2), 950 / ((rows + 1.5f) * rows * 2));
+    boardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(collums > 1 ? 1650 / ((collums + 0.5f) * (collums - 1) * 2) : 0, 950 / ((rows + 1.5f) * rows * 2));
 
     questions = new List<List<Question>>();
 
@@ -342,7 +342,7 @@ public class CreateScript : MonoBehaviour, IManager {
     nameInput.text = "";
     collumsInput.text = "5";
     rowsInput.text = "5";
-    strafeMultiplierInput.text = "0,5";
+    strafeMultiplierInput.text = 0.5f.ToString();
     doubleForLastInput.text = "5";
     newBoard = true;
   }
@@ -394,7 +394,7 @@ public class CreateScript : MonoBehaviour, IManager {
     int collums = board.categorieNames.Length;
     int rows = board.rows;
     boardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1650 / (collums + 0.5f), 950 / (rows + 1.5f));
-    boardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(1650 / ((collums + 0.5f) * (collums - 1) * 2), 950 / ((rows + 1.5f) * rows * 2));
+    boardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(collums > 1 ? 1650 / ((collums + 0.5f) * (collums - 1) * 2) : 0, 950 / ((rows + 1.5f) * rows * 2));
 
     questions = new List<List<Question>>();
 
@@ -645,6 +645,7 @@ public class CreateScript : MonoBehaviour, IManager {
     if (_value == 3) {
       questions[currCollum][currRow].answerImage = null;
       questions[currCollum][currRow].mediaSize[2] = 0;
+      Destroy(answerImage);
       answerImage = new Texture2D(0, 0);
 
       pickLocation.SetActive(true);
@@ -799,10 +800,12 @@ public class CreateScript : MonoBehaviour, IManager {
         var texture = DownloadHandlerTexture.GetContent(uwr);
 
         if (_q) {
+          Destroy(questionImage);
           questionImage = texture;
           questions[currCollum][currRow].image = questionImage.EncodeToPNG();
           questions[currCollum][currRow].mediaSize[0] = questions[currCollum][currRow].image.Length;
         } else {
+          Destroy(answerImage);
           answerImage = texture;
           questions[currCollum][currRow].answerImage = answerImage.EncodeToPNG();
           questions[currCollum][currRow].mediaSize[2] = questions[currCollum][currRow].answerImage.Length;
@@ -814,11 +817,13 @@ public class CreateScript : MonoBehaviour, IManager {
 
   public void DeleteImage(bool _q) {
     if (_q) {
+      Destroy(questionImage);
       questionImage = new Texture2D(0, 0);
       questions[currCollum][currRow].image = null;
       questions[currCollum][currRow].mediaSize[0] = 0;
       frageImageDisplay.gameObject.SetActive(false);
     } else {
+      Destroy(answerImage);
       answerImage = new Texture2D(0, 0);
       questions[currCollum][currRow].answerImage = null;
       questions[currCollum][currRow].mediaSize[2] = 0;
