@@ -74,7 +74,14 @@ public class MediaTests
             EditorTests.Question(a, 1, "Frage aus der Quelle", "Antwort aus der Quelle");
             a.Do("CreateScript.OpenDuelPanel", "CreateScript.duelHolder/0.AddDuel", "CreateScript.duelQuestionInput = Duell aus der Quelle", "CreateScript.CloseDuelPanel");
         }
+        // A board folder without its Duels folder is imported too
+        string bare = Instance.NewFolder();
+        foreach (string file in new[] { "/Board.BLB", "/Q-0-0.BLQ" })
+            File.Copy(source + file, bare + file);
         using Instance g = new Instance();
+        g.Do("MainMenue.UploadBoard", bare, "wait 0.1");
+        Assert.DoesNotContain("loadingScreen", g.Show());
+        Assert.True(File.Exists(g.DataPath + "/Boards/Quelle/Q-0-0.BLQ"));
         g.Do("MainMenue.UploadBoard", source);
         g.Until(() => File.Exists(g.DataPath + "/Boards/Quelle/Duels/D-0000.BLD") && File.Exists(g.DataPath + "/Boards/Quelle/Q-0-0.BLQ"), "the import");
         g.Do("MainMenue.UploadBoard", Instance.Data, "wait 0.1");
@@ -89,8 +96,10 @@ public class MediaTests
         Assert.Contains("CreateScript.duelQuestionInput input \"Duell aus der Quelle\"", g.Show());
         g.Do("CreateScript.UploadDuel", Png, "CreateScript.CloseDuelPanel", "CreateScript.BackToMenue", "wait 0.1", "CreateScript.UploadBoard", Instance.Data, "wait 0.1");
         Assert.DoesNotContain("loadingScreen", g.Show());
-        g.Do("CreateScript.UploadBoard", source, "wait 0.1");
+        g.Do("CreateScript.UploadBoard", bare, "wait 0.1");
         Assert.Contains("CreateScript.boardItemHolder/2.boardNameTxt \"Quelle\"", g.Show());
+        g.Do("CreateScript.UploadBoard", source, "wait 0.1");
+        Assert.Contains("CreateScript.boardItemHolder/3.boardNameTxt \"Quelle\"", g.Show());
     }
 
     [Fact]

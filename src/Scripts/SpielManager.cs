@@ -306,7 +306,7 @@ public class SpielManager : NetworkBehaviour, IManager
 			}
 		}
 
-		string[] pathes = Directory.GetFiles(_path + "/Duels");
+		string[] pathes = Directory.Exists(_path + "/Duels") ? Directory.GetFiles(_path + "/Duels") : new string[0];
 		Array.Sort(pathes);
 		for (int i = 0; i < pathes.Length; i++)
 		{

@@ -226,7 +226,7 @@ public class CreateScript : MonoBehaviour, IManager {
       }
     }
 
-    string[] paths = Directory.GetFiles($"{_path}/Duels");
+    string[] paths = Directory.Exists($"{_path}/Duels") ? Directory.GetFiles($"{_path}/Duels") : new string[0];
     System.Array.Sort(paths);
     for (int i = 0; i < paths.Length; i++) {
       duels.Add(BoardSaver.LoadDuelFromPath(paths[i]));

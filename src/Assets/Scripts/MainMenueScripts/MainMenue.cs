@@ -122,6 +122,7 @@ public class MainMenue : MonoBehaviour, IManager
                 if (isFriend)
                 {
                     LobbyItemScript joinableLobby = Instantiate(lobbyItemPrefab, lobbyContainer).GetComponent<LobbyItemScript>();
+                    lobbieEntries.Add(joinableLobby);
                     //JoinButton vom Item für OnClick Methode einstellen
                     joinableLobby.lobbyID = new CSteamID(lobbyIDs[i].m_SteamID);
                     joinableLobby.nameText.text = SteamMatchmaking.GetLobbyData(new CSteamID(lobbyIDs[i].m_SteamID), "name");
@@ -142,7 +143,11 @@ public class MainMenue : MonoBehaviour, IManager
     {
         for (int i = 0; i < lobbieEntries.Count; i++)
         {
-            Destroy(lobbieEntries[i].gameObject);
+            //Schon von OpenLobbies zerstört
+            if (lobbieEntries[i] != null)
+            {
+                Destroy(lobbieEntries[i].gameObject);
+            }
         }
         lobbieEntries.Clear();
     }
@@ -194,7 +199,7 @@ public class MainMenue : MonoBehaviour, IManager
         }
 
         //Duels holen
-        string[] paths = Directory.GetFiles(_path + "/Duels");
+        string[] paths = Directory.Exists(_path + "/Duels") ? Directory.GetFiles(_path + "/Duels") : new string[0];
         System.Array.Sort(paths);
         for (int i = 0; i < paths.Length; i++)
         {
