@@ -166,6 +166,10 @@ public class GameTests
         host.Do("SpielManager.CloseBoard");
         ShowAll(cleo, "SpielManager.lobbyPanel");
         Assert.DoesNotContain("playerPanel", cleo.Show());
+        // The next game's duel list is its board's
+        Start(host, bob, cleo);
+        host.Do("SpielManager.DuelClick");
+        Assert.Contains("SpielManager.duelHolder/0.duellName \"Erdkunde: 100\"", host.Show());
     }
 
     [Fact]
@@ -216,8 +220,10 @@ public class GameTests
         Instance dropped = Join("Cleo");
         string cleoData = dropped.DataPath;
         host.ShowUntil("playerLobbyItemHolder/1.nameText \"Cleo\"");
+        Instance dora = Join("Dora"), emil = Join("Emil");
+        host.ShowUntil("playerLobbyItemHolder/3.nameText \"Emil\"");
         host.Do("SpielManager.jokerInputs[0] = 1");
-        Start(host, bob, dropped);
+        Start(host, bob, dropped, dora, emil);
         host.Do("SpielManager.playerHostItemHolder/1.punkteInput = 300", "SpielManager.playerHostItemHolder/1.InputChanged",
             "SpielManager.hostBoardHolder/1.QuestionClick", "SpielManager.ShowQuestionPanel", "SpielManager.EndQuestion", "SpielManager.CloseQuestion");
         dropped.ShowUntil("SpielManager.playerItemHolder/1.punkte \"300\"");
@@ -231,9 +237,14 @@ public class GameTests
         Assert.Contains("SpielManager.playerBoardHolder/1.background questionInactiveColor", screen);
         Assert.Contains("SpielManager.playerItemHolder/1.jokerAnz[0] \"1x\"", screen);
         back.Until(() => !back.Show().Contains("loadingScreenPanel"), "the end of loading");
-        // Closing the board keeps her in the lobby
-        host.Do("SpielManager.CloseBoard", "wait 0.2");
+        // Closing the board keeps her in the lobby; Dora and Emil, who are away, leave it
+        dora.Dispose();
+        host.Do("wait 0.5");
+        emil.Dispose();
+        host.Do("wait 0.5", "SpielManager.CloseBoard", "wait 0.2");
         Assert.Contains("SpielManager.playerLobbyItemHolder/1.nameText \"Cleo\"", host.Show());
+        using (Instance fritz = Join("Fritz"))
+            fritz.ShowUntil("SpielManager.playerLobbyItemHolder/2.nameText \"Fritz\"");
 
         // The host stops: everyone returns to the menu
         host.Do("SpielManager.Leave");

@@ -590,7 +590,7 @@ public class SpielManager : NetworkBehaviour, IManager
 
 		for (int i = 0; i < 3; i++)
 		{
-			joker[i] = Mathf.Abs(int.Parse(jokerInputs[i].text));
+			joker[i] = int.TryParse(jokerInputs[i].text, out int anz) ? Mathf.Abs(anz) : 0;
 		}
 
 		int tempLobbyId = UnityEngine.Random.Range(0, 1000000000);
@@ -611,6 +611,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		if (Directory.Exists(Application.persistentDataPath + "/Boards/" + _currBoardName) == false || started==false)
 		{
 			SceneManager.LoadScene(0);
+			return;
 		}
 
 
@@ -685,6 +686,16 @@ public class SpielManager : NetworkBehaviour, IManager
 		for (int i = 0; i < hostBoardHolder.childCount; i++)
 		{
 			Destroy(hostBoardHolder.GetChild(i).gameObject);
+		}
+
+		for (int i = 0; i < duelHolder.childCount; i++)
+		{
+			Destroy(duelHolder.GetChild(i).gameObject);
+		}
+
+		for (int i = 0; i < playerDuelHolder.childCount; i++)
+		{
+			Destroy(playerDuelHolder.GetChild(i).gameObject);
 		}
 
 		for (int categorie = 0; categorie < numCollum; categorie++)
@@ -1078,7 +1089,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		int numRows = board.rows;
 		questionAnswered = new bool[numCollum, numRows];
 
-		doubleImage.SetActive(question > board.categorieNames.Length * board.rows - board.doubleForLast);
+		doubleImage.SetActive(question >= board.categorieNames.Length * board.rows - board.doubleForLast);
 
 		playerBoardHolder.GetComponent<GridLayoutGroup>().cellSize = new Vector2(1500 / (float)(numCollum + 0.5), 750 / (float)(numRows + 1.5));
 		playerBoardHolder.GetComponent<GridLayoutGroup>().spacing = new Vector2(numCollum > 1 ? 1500 / ((numCollum + 0.5f) * (numCollum - 1) * 2f) : 0, 750 / ((numRows + 1.5f) * numRows * 2f));
@@ -1320,10 +1331,13 @@ public class SpielManager : NetworkBehaviour, IManager
 
 		CloseBoardRPC();
 		
-		for (int i = 0; i < disconnectedPlayers.Count; i++)
+		// Von hinten, damit die Indizes der anderen stimmen
+		disconnectedPlayers.Sort();
+		for (int i = disconnectedPlayers.Count - 1; i >= 0; i--)
 		{
 			PlayerLeftedRPC(disconnectedPlayers[i]);
 		}
+		disconnectedPlayers.Clear();
 	}
 
 	[ClientRpc]
@@ -1388,6 +1402,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		if (Directory.Exists(Application.persistentDataPath + "/Boards/" + _boardName) == false)
 		{
 			SceneManager.LoadScene(0);
+			return;
 		}
 
 		board = BoardSaver.LoadBoard(Application.persistentDataPath + "/Boards/" + _boardName);
@@ -1708,6 +1723,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		if (currQuestion.mediaSize[0] > 0)
 		{
 			showQuestionImageBtn.SetActive(true);
+			Destroy(questionTexture);
 			questionTexture = new Texture2D(1, 1);
 			questionTexture.LoadImage(currQuestion.image);
 			float factor = 1000f / questionTexture.width;
@@ -1748,6 +1764,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		if (currQuestion.mediaSize[2] > 0)
 		{
 			showAnswerImageBtn.SetActive(true);
+			Destroy(answerTexture);
 			answerTexture = new Texture2D(1, 1);
 			answerTexture.LoadImage(currQuestion.answerImage);
 		}
@@ -2389,6 +2406,7 @@ public class SpielManager : NetworkBehaviour, IManager
 
 	public void ShowQuestionImage()
 	{
+		Destroy(questionTexture);
 		questionTexture = new Texture2D(1, 1);
 		questionTexture.LoadImage(currQuestion.image);
 
@@ -2423,6 +2441,7 @@ public class SpielManager : NetworkBehaviour, IManager
 	{
 		if (isServer) return;
 
+		Destroy(questionTexture);
 		questionTexture = new Texture2D(1, 1);
 		questionTexture.LoadImage(currQuestion.image);
 
@@ -2444,6 +2463,7 @@ public class SpielManager : NetworkBehaviour, IManager
 
 	public void ShowAnswerImage()
 	{
+		Destroy(answerTexture);
 		answerTexture = new Texture2D(1, 1);
 		answerTexture.LoadImage(currQuestion.answerImage);
 
@@ -2478,6 +2498,7 @@ public class SpielManager : NetworkBehaviour, IManager
 	{
 		if (isServer) return;
 		
+		Destroy(answerTexture);
 		answerTexture = new Texture2D(1, 1);
 		answerTexture.LoadImage(currQuestion.answerImage);
 

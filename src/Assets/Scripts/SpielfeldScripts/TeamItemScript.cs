@@ -25,7 +25,9 @@ public class TeamItemScript : MonoBehaviour
 
     public void InputChanged()
     {
-        SpielManager.Instance.PunkteChanged(teamIndex, int.Parse(hostPunkteInput.text));
+        if (!int.TryParse(hostPunkteInput.text, out int value))
+            return;
+        SpielManager.Instance.PunkteChanged(teamIndex, value);
     }
 
     public void LockBuzzer(int _player)
@@ -40,7 +42,9 @@ public class TeamItemScript : MonoBehaviour
 
     public void JokerInputChanged(int _index)
     {
-        SpielManager.Instance.ChangeJoker(teamIndex, _index, int.Parse(hostJokerAnz[_index].text));
+        if (!int.TryParse(hostJokerAnz[_index].text, out int value))
+            return;
+        SpielManager.Instance.ChangeJoker(teamIndex, _index, value);
     }
 
     public void MessageInputChanged()
