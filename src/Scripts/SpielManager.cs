@@ -593,10 +593,9 @@ public class SpielManager : NetworkBehaviour, IManager
 			joker[i] = int.TryParse(jokerInputs[i].text, out int anz) ? Mathf.Abs(anz) : 0;
 		}
 
-		int tempLobbyId = UnityEngine.Random.Range(0, 1000000000);
-		lobbyId = tempLobbyId;
+		lobbyId = UnityEngine.Random.Range(0, 1000000000);
 		
-		StartGameRPC(currBoardName, joker, tempLobbyId);
+		StartGameRPC(currBoardName, joker, lobbyId);
 	}
 
 	[ClientRpc]
