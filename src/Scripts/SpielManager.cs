@@ -2108,8 +2108,8 @@ public class SpielManager : NetworkBehaviour, IManager
 				teamItems[i].backgrounds[1].color = buzzerDeactive;
 			}
 
-			int playerIndex = _playerID / 2;
-			teamItems[playerIndex].backgrounds[_playerID % 2].color = buzzerPressed;
+			int teamIndex = _playerID / 2;
+			teamItems[teamIndex].backgrounds[_playerID % 2].color = buzzerPressed;
 		}
 
 		if (isServer) return;
@@ -2157,14 +2157,14 @@ public class SpielManager : NetworkBehaviour, IManager
 		}
 		else
 		{
-			int playerIndex = _playerID / 2;
+			int teamIndex = _playerID / 2;
 			if (_buzzerFrei && !_locked)
 			{
-				teamItems[playerIndex].backgrounds[_playerID % 2].color = buzzerActive;
+				teamItems[teamIndex].backgrounds[_playerID % 2].color = buzzerActive;
 			}
 			else
 			{
-				teamItems[playerIndex].backgrounds[_playerID % 2].color = buzzerDeactive;
+				teamItems[teamIndex].backgrounds[_playerID % 2].color = buzzerDeactive;
 			}
 		}
 
@@ -2194,7 +2194,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		}
 		else
 		{
-			int playerIndex = _playerID / 2;
+			int teamIndex = _playerID / 2;
 			if (_playerID % 2 == 0)
 			{
 				_playerID++;
@@ -2204,7 +2204,7 @@ public class SpielManager : NetworkBehaviour, IManager
 				_playerID--;
 			}
 
-			teamItems[playerIndex].schaetzAntwort.text = _input;
+			teamItems[teamIndex].schaetzAntwort.text = _input;
 
 			ChangeTextFieldInputRPC(_playerID, _input);
 		}
@@ -2285,9 +2285,9 @@ public class SpielManager : NetworkBehaviour, IManager
 	}
 	
 	[ClientRpc]
-	void PressedImageRPC(int _playerIndex, float _x, float _y)
+	void PressedImageRPC(int _teamIndex, float _x, float _y)
 	{
-		if (myPlayerID / 2 != _playerIndex) return;
+		if (myPlayerID / 2 != _teamIndex) return;
 		if (playerMarkerHolder.childCount > 0)
 		{
 			playerMarkerHolder.GetChild(0).localPosition = new Vector3(_x, _y);
@@ -2296,7 +2296,7 @@ public class SpielManager : NetworkBehaviour, IManager
 		{
 			GameObject marker = Instantiate(markerPrefab, playerMarkerHolder);
 			marker.transform.localPosition = new Vector3(_x, _y);
-			marker.GetComponent<Image>().color = teamColors[_playerIndex];
+			marker.GetComponent<Image>().color = teamColors[_teamIndex];
 		}
 	}
 
