@@ -98,7 +98,7 @@ public class MainMenue : MonoBehaviour, IManager
             if (lobbyIDs[i].m_SteamID == result.m_ulSteamIDLobby)
             {
                 //Name vom Lobby-Ersteller
-                string hostName = SteamMatchmaking.GetLobbyData(new CSteamID(lobbyIDs[i].m_SteamID), "hostName");
+                string hostName = SteamMatchmaking.GetLobbyData(lobbyIDs[i], "hostName");
 
                 if (string.IsNullOrEmpty(hostName))
                 {
@@ -124,8 +124,8 @@ public class MainMenue : MonoBehaviour, IManager
                     LobbyItemScript joinableLobby = Instantiate(lobbyItemPrefab, lobbyContainer).GetComponent<LobbyItemScript>();
                     lobbieEntries.Add(joinableLobby);
                     //JoinButton vom Item für OnClick Methode einstellen
-                    joinableLobby.lobbyID = new CSteamID(lobbyIDs[i].m_SteamID);
-                    joinableLobby.nameText.text = SteamMatchmaking.GetLobbyData(new CSteamID(lobbyIDs[i].m_SteamID), "name");
+                    joinableLobby.lobbyID = lobbyIDs[i];
+                    joinableLobby.nameText.text = SteamMatchmaking.GetLobbyData(lobbyIDs[i], "name");
 
                 }
             }
